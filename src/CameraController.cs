@@ -51,10 +51,24 @@ namespace _SmashCube
             StartCoroutine(Shake());
         }
 
+        /// <summary>
+        /// Unless a shake is running, jolts the camera by up to shakeAmount each frame for shakeDuration, run
+        /// down at decreaseFactor, then puts it back.
+        /// </summary>
         IEnumerator Shake()
         {
             bool shaking = isShaking;
-            yield break;
+            if (shaking) yield break;
+            isShaking = true;
+            originLocalPos = transform.localPosition;
+            for (float left = shakeDuration; left > 0; left -= Time.deltaTime * decreaseFactor)
+            {
+                transform.localPosition = originLocalPos + Random.onUnitSphere * Random.Range(0f, shakeAmount);
+                yield return null;
+            }
+
+            transform.localPosition = originLocalPos;
+            isShaking = false;
         }
 
         private void LateUpdate()

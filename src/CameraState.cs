@@ -1,0 +1,9 @@
+namespace _SmashCube
+{
+    public enum CameraState
+    {
+        Playing,
+        Follow,
+        VoxelView
+    }
+}

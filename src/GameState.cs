@@ -1,0 +1,12 @@
+namespace _SmashCube
+{
+    public enum GameState
+    {
+        Prepare,
+        Initialize,
+        FinishPreparing,
+        Playing,
+        PreFinish,
+        Finish
+    }
+}
