@@ -51,6 +51,11 @@ public static class Program
     static void Run(UIManager ui, string line)
     {
         var words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        if (words.Length == 0)
+        {
+            return;
+        }
+
         var rest = line.Length > words[0].Length ? line.Substring(words[0].Length + 1) : "";
         switch (words[0])
         {
@@ -64,7 +69,8 @@ public static class Program
                 Swipe(words.Skip(1).Select(float.Parse).ToArray());
                 return;
             case "menu":
-                var target = Object.FindObjectsOfType<Transform>().First(t => t.name == words[1]).gameObject;
+                var target = Object.FindObjectsOfType<Transform>().FirstOrDefault(t => t.name == words[1])?.gameObject
+                    ?? throw new ArgumentException("no active object named " + words[1]);
                 var item = rest.Substring(words[1].Length).Trim();
                 var method = target.GetComponentsInChildren<MonoBehaviour>().Where(c => c.gameObject == target)
                     .SelectMany(c => c.GetType().GetMethods().Select(m => (c, m)))

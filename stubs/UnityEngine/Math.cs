@@ -252,8 +252,6 @@ namespace UnityEngine
 
         public static float Range(float minInclusive, float maxInclusive) => minInclusive + (float)random.NextDouble() * (maxInclusive - minInclusive);
 
-        public static float value => (float)random.NextDouble();
-
         public static Vector3 onUnitSphere
         {
             get
