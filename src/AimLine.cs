@@ -35,6 +35,7 @@ namespace _SmashCube
         public void Clean()
         {
             points.Clear();
+            screenPoints.Clear();
             worldPoints.Clear();
             lineRenderer.positionCount = 0;
         }
@@ -42,6 +43,7 @@ namespace _SmashCube
         {
             if (points.Count == 0)
             {
+                screenPoints.Add(screenPoint);
                 _SetPoint(position);
                 return;
             }

@@ -199,8 +199,9 @@ namespace _SmashCube
             GameState = GameState.Prepare;
             yield return new WaitForSeconds(transitionTime);
             // An index past the last level wraps to level 0, so finishing the final level loops
-            // back to the start.
+            // back to the start, and the chapter follows the level.
             CurrentLevel = CurrentLevel >= c_LevelData.Count ? 0 : CurrentLevel;
+            CurrentChapter = CurrentLevel / LevelNumberInChapter;
             // This waits until the level objects exist before the state moves on to
             // FinishPreparing.
             yield return StartCoroutine(CR_CreateLevel(c_LevelData[CurrentLevel]));

@@ -81,7 +81,7 @@ namespace _SmashCube
 
             // Only paths that move in depth turn the object to face its horizontal direction of
             // travel.
-            if (moveRange.ZRange > 0)
+            if (moveRange.ZRange != 0)
             {
                 Vector3 deltaVector = transform.position - oldPos;
                 deltaVector.y = 0;

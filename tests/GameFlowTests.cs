@@ -155,6 +155,17 @@ public class GameFlowTests : GameTests
         ui.NextLevel();
         Host.Run(2);
         Assert.Equal(0, Game.CurrentLevel);
+
+        // A loss after the wrap restarts the wrapped chapter, not the last one.
+        for (int i = 0; i < 3; i++)
+        {
+            Throw(50);
+            Host.Run(3);
+        }
+
+        ui.RestartGame();
+        Host.Run(2);
+        Assert.Equal(0, Game.CurrentLevel);
     }
 
     [Fact]
