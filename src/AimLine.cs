@@ -196,8 +196,6 @@ namespace _SmashCube
                 dis[i] += dis[i - 1];
             }
 
-            var p1 = points[points.Count - 1];
-            var p2 = points[0];
             Vector3 lastPos = Vector3.zero;
             for (int i = 0; i < points.Count; i++)
             {

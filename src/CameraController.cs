@@ -57,8 +57,7 @@ namespace _SmashCube
         /// </summary>
         IEnumerator Shake()
         {
-            bool shaking = isShaking;
-            if (shaking) yield break;
+            if (isShaking) yield break;
             isShaking = true;
             originLocalPos = transform.localPosition;
             for (float left = shakeDuration; left > 0; left -= Time.deltaTime * decreaseFactor)

@@ -347,7 +347,7 @@ namespace _SmashCube
             // The current root is kept as the old one so it can be destroyed before the new root
             // replaces it.
             oldBox = newBox;
-            yield return StartCoroutine((CR_RemoveOldLevel()));
+            yield return StartCoroutine(CR_RemoveOldLevel());
             newBox = new GameObject("Level" + levelData.levelNumber.ToString()).transform;
 
             VoxelProduct voxel = null;

@@ -33,8 +33,7 @@ namespace _SmashCube
 
         public Vector3 Evalute(float t)
         {
-            var result = new Vector3(xCurve.Evaluate(t) * xRange, yCurve.Evaluate(t) * yRange, zCurve.Evaluate(t) * zRange);
-            return result;
+            return new Vector3(xCurve.Evaluate(t) * xRange, yCurve.Evaluate(t) * yRange, zCurve.Evaluate(t) * zRange);
         }
     }
     /// <summary>

@@ -73,11 +73,11 @@ namespace _SmashCube
             // The countdown text is refreshed every frame, but only while the button is visible
             // and daily rewards are enabled.
             if (!DailyRewardController.Instance.disable
-                && dailyRewardBtn.gameObject.activeInHierarchy)
+                && dailyRewardBtn.activeInHierarchy)
             {
                 if (DailyRewardController.Instance.CanRewardNow())
                 {
-                    dailyRewardBtnText.text = $"抽取奖励!";
+                    dailyRewardBtnText.text = "抽取奖励!";
                 }
                 else
                 {
@@ -334,8 +334,7 @@ namespace _SmashCube
             if (GameManager.Instance.GroupLevelIntoChapter)
             {
                 // Chapter and level numbers are stored 0-based and shown 1-based.
-                int currentChapter = GameManager.Instance.CurrentChapter + 1;
-                currentLevelText.text = "章节 " + currentChapter;
+                currentLevelText.text = "章节 " + (GameManager.Instance.CurrentChapter + 1);
             }
             else
             {
@@ -398,13 +397,13 @@ namespace _SmashCube
         {
             if (SoundManager.Instance.IsSoundOff())
             {
-                soundOnBtn.gameObject.SetActive(false);
-                soundOffBtn.gameObject.SetActive(true);
+                soundOnBtn.SetActive(false);
+                soundOffBtn.SetActive(true);
             }
             else
             {
-                soundOnBtn.gameObject.SetActive(true);
-                soundOffBtn.gameObject.SetActive(false);
+                soundOnBtn.SetActive(true);
+                soundOffBtn.SetActive(false);
             }
         }
 
@@ -412,13 +411,13 @@ namespace _SmashCube
         {
             if (SoundManager.Instance.IsMusicOff())
             {
-                musicOffBtn.gameObject.SetActive(true);
-                musicOnBtn.gameObject.SetActive(false);
+                musicOffBtn.SetActive(true);
+                musicOnBtn.SetActive(false);
             }
             else
             {
-                musicOffBtn.gameObject.SetActive(false);
-                musicOnBtn.gameObject.SetActive(true);
+                musicOffBtn.SetActive(false);
+                musicOnBtn.SetActive(true);
             }
         }
 

@@ -249,7 +249,7 @@ namespace _SmashCube
 
             this.pieceLeft = list.Count;
             // Example: 450 linked of 1000 gives 0.45, shown as "45%".
-            this.pieceLeftUI?.SetPieceLeft((float)list.Count / (float)this.total);
+            this.pieceLeftUI?.SetPieceLeft((float)list.Count / this.total);
 
             this.checkingConnected = false;
         }
