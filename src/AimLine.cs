@@ -115,7 +115,7 @@ namespace _SmashCube
             for (; j > 1; j--)
             {
                 var x = new Vector3(point1.x, points[j].y, point1.z);
-                if (DebugAngle(points[j], x, point1) > invalidDegree1)
+                if (AngleAt(points[j], x, point1) > invalidDegree1)
                 {
                     break;
                 }
@@ -169,9 +169,9 @@ namespace _SmashCube
         }
 
 
-        public float DebugAngle(Vector3 root, Vector3 seed1, Vector3 seed2)
+        public float AngleAt(Vector3 root, Vector3 end1, Vector3 end2)
         {
-            return Vector3.Angle(seed1 - root, seed2 - root);
+            return Vector3.Angle(end1 - root, end2 - root);
         }
 
         

@@ -38,8 +38,8 @@ namespace _SmashCube
         private Vector3 initialPosition;
 
         private bool isShaking;
-        private Vector3 dummyVel;
-        private Vector3 dummyVel2;
+        private Vector3 positionVelocity;
+        private Vector3 rotationVelocity;
 
         void Start()
         {
@@ -75,8 +75,8 @@ namespace _SmashCube
 
             if (state == CameraState.Playing)
             {
-                transform.position = Vector3.SmoothDamp(transform.position, player.position + distanceStayingOffset, ref dummyVel, 0.3f);
-                transform.rotation = Quaternion.Euler(Vector3.SmoothDamp(transform.rotation.eulerAngles, initialRotation, ref dummyVel2, 1));
+                transform.position = Vector3.SmoothDamp(transform.position, player.position + distanceStayingOffset, ref positionVelocity, 0.3f);
+                transform.rotation = Quaternion.Euler(Vector3.SmoothDamp(transform.rotation.eulerAngles, initialRotation, ref rotationVelocity, 1));
             }
             if (state == CameraState.Follow)
             {
@@ -86,15 +86,15 @@ namespace _SmashCube
                     // z.
                     if (target.position.z + distanceFollowingOffset.z > player.position.z)
                     {
-                        transform.position = Vector3.SmoothDamp(transform.position, target.position + distanceFollowingOffset, ref dummyVel, 0.3f);
+                        transform.position = Vector3.SmoothDamp(transform.position, target.position + distanceFollowingOffset, ref positionVelocity, 0.3f);
                     }
                 }
                 else state = CameraState.Playing;
             }
             else if (state == CameraState.VoxelView)
             {
-                transform.position = Vector3.SmoothDamp(transform.position, wideViewPosition, ref dummyVel, 0.5f);
-                transform.rotation = Quaternion.Euler(Vector3.SmoothDamp(transform.rotation.eulerAngles, rotateOffset, ref dummyVel2, 1));
+                transform.position = Vector3.SmoothDamp(transform.position, wideViewPosition, ref positionVelocity, 0.5f);
+                transform.rotation = Quaternion.Euler(Vector3.SmoothDamp(transform.rotation.eulerAngles, rotateOffset, ref rotationVelocity, 1));
                 if (wideViewTime < Time.time)
                 {
                     state = CameraState.Playing;

@@ -273,7 +273,7 @@ namespace _SmashCube
             StartGame();
         }
 
-        #region RIGHT ON GAME FINISH RIGHT
+        #region ON GAME FINISH
 
         public void Finish(bool win)
         {
@@ -390,8 +390,8 @@ namespace _SmashCube
                     // Obstacle ids that match no prefab are skipped without any error.
                     if (item.id.Trim().Equals(obs.name.Trim()))
                     {
-                        var tmp = Instantiate(obs, item.position, item.rotation, newBox);
-                        tmp.transform.localScale = item.scale;
+                        var obstacle = Instantiate(obs, item.position, item.rotation, newBox);
+                        obstacle.transform.localScale = item.scale;
                         break;
                     }
                 }

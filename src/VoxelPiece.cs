@@ -28,7 +28,7 @@ namespace _SmashCube
             this.hasFallen        = false;
         }
 
-        public bool ShotByPlayer(float explosionForce, Vector3 point, float explosionRadius, int v, ForceMode forceMode)
+        public bool ShotByPlayer(float explosionForce, Vector3 point, float explosionRadius, int upwardsModifier, ForceMode forceMode)
         {
             // A block that has already broken loose ignores further shots, so RemovePiece runs at
             // most once per block.
@@ -40,7 +40,7 @@ namespace _SmashCube
             // This must run before the force is applied, because it adds the Rigidbody that the
             // force acts on.
             this._PrepareToDeactive();
-            this._rigid?.AddExplosionForce(explosionForce, point, explosionRadius, v, forceMode);
+            this._rigid?.AddExplosionForce(explosionForce, point, explosionRadius, upwardsModifier, forceMode);
             this.cachedParent.RemovePiece(this.internalPosition);
 
             return true;

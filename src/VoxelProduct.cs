@@ -214,12 +214,12 @@ namespace _SmashCube
 
             while (queue.Count != 0)
             {
-                var temp = queue.Dequeue();
+                var cell = queue.Dequeue();
 
-                list.Add(temp);
+                list.Add(cell);
                 for (int i = 0; i < dirs.Count; i++)
                 {
-                    var here = temp + dirs[i];
+                    var here = cell + dirs[i];
                     if (this._CheckInside(here)
                         && this.matrix[here.x][here.y][here.z] != null
                         && this.matrix[here.x][here.y][here.z].isStick)
