@@ -48,6 +48,16 @@ public abstract class GameTests
         Program.Swipe(x, 200, x, 500, x, cube.y);
     }
 
+    /// <summary>Throws all three balls up a column that misses the cube.</summary>
+    protected static void MissEveryBall()
+    {
+        for (int i = 0; i < 3; i++)
+        {
+            Throw(50);
+            Host.Run(3);
+        }
+    }
+
     protected static int PiecesOnCube => Object.FindObjectsOfType<VoxelPiece>().Count(p => p.gameObject.layer == CubeLayer);
 }
 
@@ -129,11 +139,7 @@ public class GameFlowTests : GameTests
         Play();
         Game.GoToLevel(3);
         Host.Run(2);
-        for (int i = 0; i < 3; i++)
-        {
-            Throw(50);
-            Host.Run(3);
-        }
+        MissEveryBall();
 
         Host.Run(2);
         Assert.True(ui.gameoverUI.activeSelf);
@@ -157,11 +163,7 @@ public class GameFlowTests : GameTests
         Assert.Equal(0, Game.CurrentLevel);
 
         // A loss after the wrap restarts the wrapped chapter, not the last one.
-        for (int i = 0; i < 3; i++)
-        {
-            Throw(50);
-            Host.Run(3);
-        }
+        MissEveryBall();
 
         ui.RestartGame();
         Host.Run(2);
